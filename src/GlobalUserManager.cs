@@ -450,11 +450,10 @@ namespace Garretor.User
                     return BindResultType.DoNotChangeDefault;
                 }
 
-                LoginUserEntity.UserCard = usercard;
-
                 var user = await _repository.GetAsync<UserEntity>(u => u.UserCard == usercard, true);
                 if (user == null)
                 {
+                    LoginUserEntity.UserCard = usercard;
                     await _repository.UpdateAsync(LoginUserEntity);
 
                     var logentity = new UserOperationLog
@@ -559,7 +558,7 @@ namespace Garretor.User
         /// 得到用户修改日志信息
         /// </summary>
         /// <returns></returns>
-        public async Task<(List<UserModifyLog> values, long total)> GetUserModifyLogs(Expression<Func<UserModifyLog, bool>> predicate, int pageIndex = 0, int pageSize = 50)
+        public async Task<(List<UserModifyLog> items, long total)> GetUserModifyLogs(Expression<Func<UserModifyLog, bool>> predicate, int pageIndex = 0, int pageSize = 50)
         {
             return await _logrepository.GetListAsync(predicate,pageIndex,pageSize);
         }
@@ -568,7 +567,7 @@ namespace Garretor.User
         /// 得到用户操作日志信息
         /// </summary>
         /// <returns></returns>
-        public async Task<(List<UserOperationLog> values, long total)> GetUserOperationLogs(Expression<Func<UserOperationLog, bool>> predicate, int pageIndex = 0, int pageSize = 50)
+        public async Task<(List<UserOperationLog> items, long total)> GetUserOperationLogs(Expression<Func<UserOperationLog, bool>> predicate, int pageIndex = 0, int pageSize = 50)
         {
             return await _logrepository.GetListAsync(predicate, pageIndex, pageSize);
         }

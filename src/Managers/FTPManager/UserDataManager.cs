@@ -14,7 +14,7 @@ namespace Garretor.User.Managers.FTPManager
             if (_userDataFileConfig.DataFileEnable)
                 new FluentFTPHelper(userDataFileConfig);
         }
-        public (bool val, string name) UserDataCompare()
+        public (bool, string) UserDataCompare()
         {
             try
             {
