@@ -656,7 +656,7 @@ namespace Garretor.User
                 {
                     allUserList.Add(new UserInfo
                     {
-                        Index = index + 1,
+                        Index = ++index,
                         Username = user.Username,
                         Dicname = user.Dicname,
                         UserCard = user.UserCard,
@@ -703,7 +703,7 @@ namespace Garretor.User
                 {
                     visibleUserList.Add(new UserInfo
                     {
-                        Index = index + 1,
+                        Index = ++index,
                         Username = user.Username,
                         Dicname = user.Dicname,
                         UserCard = user.UserCard,

@@ -84,11 +84,13 @@ namespace Garretor.User.Tests
 
             var all = await manager.GetAllUserList();
             Assert.Equal(new[] { "op", "tech", "admin", "peer", "maker" }, all.Select(u => u.Username));
+            Assert.Equal(new[] { 1, 2, 3, 4, 5 }, all.Select(u => u.Index));
             Assert.Equal(RoleType.厂商, all.Last().Role);
 
             await manager.UserLoginByPassword("admin", "pw");
             var visible = await manager.GetVisibleUserList();
             Assert.Equal(new[] { "op", "tech", "admin" }, visible.Select(u => u.Username));
+            Assert.Equal(new[] { 1, 2 }, visible.Take(2).Select(u => u.Index));
         }
 
         [Fact]
