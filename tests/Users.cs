@@ -12,13 +12,14 @@ namespace Garretor.User.Tests
     /// </summary>
     public class Users
     {
-        public string Folder { get; } = Directory.CreateTempSubdirectory("garretor-user").FullName;
+        public string Folder { get; }
         public string DatabaseFile => Path.Combine(Folder, "JTUser.db");
         public SqliteRepository Repository { get; }
         public GlobalUserManager Manager { get; }
 
-        public Users(UserConfig config = null, string deviceNo = "m01")
+        public Users(UserConfig config = null, string deviceNo = "m01", string folder = null)
         {
+            Folder = folder ?? Directory.CreateTempSubdirectory("garretor-user").FullName;
             using (var connection = new SqliteConnection($"Data Source={DatabaseFile};Pooling=False"))
             {
                 connection.Open();

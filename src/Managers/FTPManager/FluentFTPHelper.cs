@@ -28,6 +28,7 @@ namespace Garretor.User.Managers.FTPManager
             {
                 RetryAttempts = 3
             }, null);
+            System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
             ftpClient.Encoding = System.Text.Encoding.GetEncoding("GBK");
             return ftpClient;
         }
