@@ -78,7 +78,7 @@ namespace Garretor.User.Tests
             var logout = new TaskCompletionSource<(object, UserInfo)>(TaskCreationOptions.RunContinuationsAsynchronously);
             users.Manager.OnUserLogoutChanged += (s, e) => logout.TrySetResult((s, e));
             users.Manager.UserControlManager.UserAutoLogoutTimeInterval = Interval;
-            await Task.Delay(TimeSpan.FromMilliseconds(Interval * 2));
+            await Task.Delay(TimeSpan.FromMilliseconds(Interval * 3));
             if (byCard)
                 await users.Manager.UserLoginByCard("P1");
             else
