@@ -217,11 +217,17 @@ namespace Garretor.User
                     LastLogout = user.LastLogout.ToString("yyyy-MM-dd HH:mm:ss"), UserCreateTime = user.CreationTime.Value.ToString("yyyy-MM-dd HH:mm:ss"),
                     UserLogViewer = user.UserLogViewer
                 };
+                string[] splitstr = user.MachineGroup.ToUpper().Split("|", StringSplitOptions.RemoveEmptyEntries);
                 //首次直接进入
                 if (fristLogin == 0)
                 {
                     if (password == "123456")
                     {
+                        if (splitstr.Length != 0 && !splitstr.Contains(_deviceNo))
+                        {
+                            result.LoginResultType = LoginResultType.MachineGroupMismatch;
+                            return result;
+                        }
                         result.LoginResultType = LoginResultType.FristTime;
                         result.UserInfo = userInfo;
                         LoginUserEntity = user;
@@ -244,7 +250,6 @@ namespace Garretor.User
                 }
 
                 //机器分组非空
-                string[] splitstr = user.MachineGroup.ToUpper().Split("|", StringSplitOptions.RemoveEmptyEntries);
                 if (splitstr.Length != 0)
                 {
                     if (!splitstr.Contains(_deviceNo))

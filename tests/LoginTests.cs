@@ -47,6 +47,7 @@ namespace Garretor.User.Tests
             var users = new Users();
             users.Add("new", "1#123456#0");
             users.Add("bob", "1#pw#1", "M02|m03");
+            users.Add("far", "1#123456#0", "M02");
             var manager = users.Manager;
             LoginResult callback = null;
             manager.UserLoginedResultCallBack += (s, e) => callback = e;
@@ -56,6 +57,7 @@ namespace Garretor.User.Tests
             Assert.Equal(LoginResultType.PasswordMismatch, (await manager.UserLoginByPassword("bob", "PW")).LoginResultType);
             Assert.Equal(LoginResultType.MachineGroupMismatch, (await manager.UserLoginByPassword("bob", "pw")).LoginResultType);
             Assert.Equal(LoginResultType.PasswordMismatch, (await manager.UserLoginByPassword("new", "654321")).LoginResultType);
+            Assert.Equal(LoginResultType.MachineGroupMismatch, (await manager.UserLoginByPassword("far", "123456")).LoginResultType);
             Assert.Null(manager.CurrentUserInfo);
 
             var first = await manager.UserLoginByPassword("new", "123456");
