@@ -40,6 +40,27 @@ namespace Garretor.User.Tests
         }
 
         [Fact]
+        public void Import_keeps_each_value_under_its_header_when_the_header_leaves_cells_out()
+        {
+            var file = Path.Combine(Folder, "gaps.xlsx");
+            var workbook = new XSSFWorkbook();
+            var sheet = workbook.CreateSheet();
+            sheet.CreateRow(0).CreateCell(1).SetCellValue("Username");
+            sheet.GetRow(0).CreateCell(3).SetCellValue("Role");
+            var row = sheet.CreateRow(1);
+            for (int j = 1; j < 4; j++)
+                row.CreateCell(j).SetCellValue("v" + j);
+            using (var stream = File.Create(file))
+                workbook.Write(stream);
+
+            foreach (var table in new[] { ExcelExtension.Import(file, 0), ExcelExtension.Import(file)[0] })
+            {
+                Assert.Equal(new object[] { "v1", "v3" }, new[] { table.Rows[0]["Username"], table.Rows[0]["Role"] });
+                Assert.Equal("v2", table.Rows[0][2]);
+            }
+        }
+
+        [Fact]
         public void Export_with_a_drop_down_puts_the_list_on_that_column_and_refuses_other_file_types()
         {
             var file = Path.Combine(Folder, "roles.xlsx");

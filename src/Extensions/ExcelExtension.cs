@@ -51,7 +51,7 @@ namespace Garretor.User.Extensions
                         int cellCount = headerRow.LastCellNum;
 
                         //循环整个表格中第一行的所有列
-                        for (int j = headerRow.FirstCellNum; j < cellCount; j++)
+                        for (int j = 0; j < cellCount; j++)
                         {
                             //解析头部信息
                             ICell cell = headerRow.GetCell(j);
@@ -64,6 +64,8 @@ namespace Garretor.User.Extensions
                                     dt.Columns.Add(column);
                                 }
                             }
+                            else
+                                dt.Columns.Add(new DataColumn());
                         }
 
                         startRow = sheet.FirstRowNum + 1;
@@ -95,11 +97,11 @@ namespace Garretor.User.Extensions
                                         }
                                         else if (value.CellType == CellType.String)
                                         {
-                                            dataRow[j] = value.StringValue.Replace('"', '\0');
+                                            dataRow[j] = value.StringValue.Replace("\"", string.Empty);
                                         }
                                     }
                                     else
-                                        dataRow[j] = row.GetCell(j).ToString().Replace('"', '\0');
+                                        dataRow[j] = row.GetCell(j).ToString().Replace("\"", string.Empty);
                                 }
                             }
 
@@ -155,7 +157,7 @@ namespace Garretor.User.Extensions
                             int cellCount = headerRow.LastCellNum;
 
                             //循环整个表格中第一行的所有列
-                            for (int j = headerRow.FirstCellNum; j < cellCount; j++)
+                            for (int j = 0; j < cellCount; j++)
                             {
                                 //解析头部信息
                                 ICell cell = headerRow.GetCell(j);
@@ -168,6 +170,8 @@ namespace Garretor.User.Extensions
                                         data.Columns.Add(column);
                                     }
                                 }
+                                else
+                                    data.Columns.Add(new DataColumn());
                             }
                             startRow = sheet.FirstRowNum + 1;
                             //行数据处理
@@ -198,11 +202,11 @@ namespace Garretor.User.Extensions
                                             }
                                             else if (value.CellType == CellType.String)
                                             {
-                                                dataRow[j] = value.StringValue.Replace('"', '\0');
+                                                dataRow[j] = value.StringValue.Replace("\"", string.Empty);
                                             }
                                         }
                                         else
-                                            dataRow[j] = row.GetCell(j).ToString().Replace('"', '\0');
+                                            dataRow[j] = row.GetCell(j).ToString().Replace("\"", string.Empty);
                                     }
                                 }
 
@@ -237,7 +241,7 @@ namespace Garretor.User.Extensions
             int j = 0;
             IWorkbook wk = null;
             ISheet ws = null;
-            FileStream fs = new FileStream(fileName, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite);//文件读写方式
+            using FileStream fs = new FileStream(fileName, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite);//文件读写方式
 
             if (fileName.IndexOf(".xlsx") > 0) wk = new XSSFWorkbook(); //2007版本数据模型创建
             else if (fileName.IndexOf(".xls") > 0) wk = new HSSFWorkbook();//2003版本数据模型创建
@@ -299,7 +303,7 @@ namespace Garretor.User.Extensions
             int j = 0;
             IWorkbook wk = null;
             ISheet ws = null;
-            FileStream fs = new FileStream(fileName, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite);//文件读写方式
+            using FileStream fs = new FileStream(fileName, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite);//文件读写方式
 
             if (fileName.IndexOf(".xlsx") > 0) wk = new XSSFWorkbook();
             else if (fileName.IndexOf(".xls") > 0) wk = new HSSFWorkbook();
