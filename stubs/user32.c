@@ -1,6 +1,6 @@
 /* Stand-in for Windows' user32.dll, which this machine lacks: the calls that WindowsHookExtension makes
-   (SetWindowsHookEx, CallNextHookEx, GetKeyState), and calls with which a caller sends one mouse message
-   or one key to the stored hook procedure and sets the state that GetKeyState reports.
+   (SetWindowsHookEx, CallNextHookEx, GetAsyncKeyState), and calls with which a caller sends one mouse message
+   or one key to the stored hook procedure and sets the state that GetAsyncKeyState reports.
    Built by stubs/Garretor.Stubs.csproj with gcc as user32.dll. */
 #include <stdint.h>
 
@@ -26,7 +26,7 @@ intptr_t CallNextHookEx(intptr_t hhk, int nCode, intptr_t wParam, intptr_t lPara
     return 0;
 }
 
-short GetKeyState(int keyCode)
+short GetAsyncKeyState(int keyCode)
 {
     return keyStates[keyCode & 0xFF];
 }

@@ -48,7 +48,7 @@ namespace Garretor.User.Extensions
         private static extern IntPtr CallNextHookEx(IntPtr hhk, int nCode, IntPtr wParam, IntPtr lParam);
 
         [DllImport("user32.dll", CharSet = CharSet.Auto, ExactSpelling = true)]
-        private static extern short GetKeyState(int keyCode);
+        private static extern short GetAsyncKeyState(int keyCode);
 
 
         [StructLayout(LayoutKind.Sequential)]
@@ -134,7 +134,7 @@ namespace Garretor.User.Extensions
                 MouseHooked?.Invoke(this, new EventArgs());
             }
 
-            return CallNextHookEx(new IntPtr(0), nCode, wParam, lParam);
+            return result ? new IntPtr(1) : CallNextHookEx(new IntPtr(0), nCode, wParam, lParam);
         }
         /// <summary>
         /// 处理键盘
@@ -194,22 +194,22 @@ namespace Garretor.User.Extensions
                     return true;
                 }
                 //ctrl+esc
-                if (keyChar == 27 && (GetKeyState(17) & 0x8000) != 0)
+                if (keyChar == 27 && (GetAsyncKeyState(17) & 0x8000) != 0)
                 {
                     return true;
                 }
                 //alt+tab
-                if (keyChar == 9 && (GetKeyState(18) & 0x8000) != 0)
+                if (keyChar == 9 && (GetAsyncKeyState(18) & 0x8000) != 0)
                 {
                     return true;
                 }
                 //ctrl+shift+esc
-                if (keyChar == 27 && (GetKeyState(16) & 0x8000) != 0 && (GetKeyState(17) & 0x8000) != 0)
+                if (keyChar == 27 && (GetAsyncKeyState(16) & 0x8000) != 0 && (GetAsyncKeyState(17) & 0x8000) != 0)
                 {
                     return true;
                 }
                 //alt+space
-                if (keyChar == 32 && (GetKeyState(18) & 0x8000) != 0)
+                if (keyChar == 32 && (GetAsyncKeyState(18) & 0x8000) != 0)
                 {
                     return true;
                 }
@@ -218,12 +218,12 @@ namespace Garretor.User.Extensions
                     return true;
                 }
                 //ctrl+alt+delete
-                if ((GetKeyState(17) & 0x8000) != 0 && (GetKeyState(18) & 0x8000) != 0 && (GetKeyState(46) & 0x8000) != 0)
+                if ((GetAsyncKeyState(17) & 0x8000) != 0 && (GetAsyncKeyState(18) & 0x8000) != 0 && (GetAsyncKeyState(46) & 0x8000) != 0)
                 {
                     return true;
                 }
                 //ctrl+alt+空格
-                if (keyChar == 32 && (GetKeyState(17) & 0x8000) != 0 && (GetKeyState(18) & 0x8000) != 0)
+                if (keyChar == 32 && (GetAsyncKeyState(17) & 0x8000) != 0 && (GetAsyncKeyState(18) & 0x8000) != 0)
                 {
                     return true;
                 }
