@@ -101,8 +101,8 @@ namespace Garretor.User.Managers.FTPManager
                     }
                     File.Copy(Path.Combine(_userDataFileConfig.LocalDirectory, "JTUser.db"), Path.Combine(_userDataFileConfig.LocalCacheDirectory, $"JTUser-{currentTime}.db"), true);
                     FluentFTPHelper.RefreshRemoteDirectoryAllFiles(FluentFTPHelper.ftpClient, _userDataFileConfig.RemoteDirectory);
-                    FluentFTPHelper.UploadFile(FluentFTPHelper.ftpClient, Path.Combine(_userDataFileConfig.RemoteDirectory, $"JTUser-{currentTime}.db"), Path.Combine(_userDataFileConfig.LocalCacheDirectory, $"JTUser-{currentTime}.db"));
-                    return true;
+                    var ftpResult = FluentFTPHelper.UploadFile(FluentFTPHelper.ftpClient, Path.Combine(_userDataFileConfig.RemoteDirectory, $"JTUser-{currentTime}.db"), Path.Combine(_userDataFileConfig.LocalCacheDirectory, $"JTUser-{currentTime}.db"));
+                    return ftpResult.Code == FTPExecuteCode.Succeed;
                 }
             }
             catch (Exception ex)
