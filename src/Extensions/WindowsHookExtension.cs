@@ -134,7 +134,7 @@ namespace Garretor.User.Extensions
                 MouseHooked?.Invoke(this, new EventArgs());
             }
 
-            return result ? new IntPtr(1) : CallNextHookEx(new IntPtr(0), nCode, wParam, lParam);
+            return result ? new IntPtr(1) : CallNextHookEx(IntPtr.Zero, nCode, wParam, lParam);
         }
         /// <summary>
         /// 处理键盘
@@ -147,12 +147,11 @@ namespace Garretor.User.Extensions
                 KeyboardHooked?.Invoke(this, new EventArgs());
             }
 
-            return result ? new IntPtr(1) : CallNextHookEx(new IntPtr(0), nCode, wParam, lParam);
+            return result ? new IntPtr(1) : CallNextHookEx(IntPtr.Zero, nCode, wParam, lParam);
         }
 
         private bool MouseIntercept(int nCode, IntPtr wParam, IntPtr lParam)
         {
-            MouseHookStruct MyMouseHookStruct = (MouseHookStruct)Marshal.PtrToStructure(lParam, typeof(MouseHookStruct));
             if (nCode >= 0)
             {
                 switch ((int)wParam)
@@ -181,8 +180,8 @@ namespace Garretor.User.Extensions
             //wParam 按键
             if (nCode >= 0)
             {
-                KeyBoardHookStruct MyKeyboardHookStruct = (KeyBoardHookStruct)Marshal.PtrToStructure(lParam, typeof(KeyBoardHookStruct));
-                keyChar = MyKeyboardHookStruct.vkCode;//对应按键的虚拟键码
+                KeyBoardHookStruct keyboardHookStruct = (KeyBoardHookStruct)Marshal.PtrToStructure(lParam, typeof(KeyBoardHookStruct));
+                keyChar = keyboardHookStruct.vkCode;//对应按键的虚拟键码
                 //屏蔽左win键
                 if (keyChar == 91)
                 {
