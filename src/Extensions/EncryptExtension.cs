@@ -16,15 +16,14 @@ namespace Garretor.User.Extensions
         {
             try
             {
-                byte[] buffer = System.Text.Encoding.UTF8.GetBytes(sKey.Substring(2, 8));
-                byte[] buffer2 = buffer;
+                byte[] keyBytes = System.Text.Encoding.UTF8.GetBytes(sKey.Substring(2, 8));
                 byte[] bytes = System.Text.Encoding.UTF8.GetBytes(Text);
                 DESCryptoServiceProvider provider = new DESCryptoServiceProvider();
-                MemoryStream stream = new MemoryStream();
-                CryptoStream stream2 = new CryptoStream(stream, provider.CreateEncryptor(buffer, buffer2), CryptoStreamMode.Write);
-                stream2.Write(bytes, 0, bytes.Length);
-                stream2.FlushFinalBlock();
-                return Convert.ToBase64String(stream.ToArray());
+                MemoryStream memoryStream = new MemoryStream();
+                CryptoStream cryptoStream = new CryptoStream(memoryStream, provider.CreateEncryptor(keyBytes, keyBytes), CryptoStreamMode.Write);
+                cryptoStream.Write(bytes, 0, bytes.Length);
+                cryptoStream.FlushFinalBlock();
+                return Convert.ToBase64String(memoryStream.ToArray());
             }
             catch
             {
@@ -41,15 +40,14 @@ namespace Garretor.User.Extensions
         {
             try
             {
-                byte[] buffer = System.Text.Encoding.UTF8.GetBytes(sKey.Substring(2, 8));
-                byte[] buffer2 = buffer;
-                byte[] buffer3 = Convert.FromBase64String(Text);
+                byte[] keyBytes = System.Text.Encoding.UTF8.GetBytes(sKey.Substring(2, 8));
+                byte[] cipherBytes = Convert.FromBase64String(Text);
                 DESCryptoServiceProvider provider = new DESCryptoServiceProvider();
-                MemoryStream stream = new MemoryStream();
-                CryptoStream stream2 = new CryptoStream(stream, provider.CreateDecryptor(buffer, buffer2), CryptoStreamMode.Write);
-                stream2.Write(buffer3, 0, buffer3.Length);
-                stream2.FlushFinalBlock();
-                return System.Text.Encoding.UTF8.GetString(stream.ToArray());
+                MemoryStream memoryStream = new MemoryStream();
+                CryptoStream cryptoStream = new CryptoStream(memoryStream, provider.CreateDecryptor(keyBytes, keyBytes), CryptoStreamMode.Write);
+                cryptoStream.Write(cipherBytes, 0, cipherBytes.Length);
+                cryptoStream.FlushFinalBlock();
+                return System.Text.Encoding.UTF8.GetString(memoryStream.ToArray());
             }
             catch
             {
