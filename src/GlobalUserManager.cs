@@ -129,8 +129,8 @@ namespace Garretor.User
         /// <returns></returns>
         public async Task<List<UserEntity>> GetUserList()
         {
-            var exprusers = await _repository.GetListAsync<UserEntity>(u => true);
-            return exprusers.Item1;
+            var users = await _repository.GetListAsync<UserEntity>(u => true);
+            return users.Item1;
         }
         /// <summary>
         /// 删除用户
@@ -158,11 +158,10 @@ namespace Garretor.User
             var sql = _freeSql.Select<UserEntity>().Where(u => u.Username == username).ToSql();
             sql = sql.Insert(sql.Length - 1, " COLLATE NOCASE");
 
-            var obj = await _freeSql
+            return await _freeSql
                 .Select<UserEntity>()
                 .WithSql(sql)
                 .FirstAsync();
-            return obj;
         }
 
         /// <summary>
@@ -174,12 +173,10 @@ namespace Garretor.User
             var sql = _freeSql.Select<UserEntity>().Where(u => u.UserCard == usercard).ToSql();
             sql = sql.Insert(sql.Length - 1, " COLLATE NOCASE");
 
-            var obj = await _freeSql
+            return await _freeSql
                 .Select<UserEntity>()
                 .WithSql(sql)
                 .FirstAsync();
-
-            return obj;
         }
         #endregion
 
@@ -208,7 +205,7 @@ namespace Garretor.User
                 short role = short.Parse(decryptpassword.Substring(0, roleindex));
                 //#标识
                 int flagindex = decryptpassword.LastIndexOf("#");
-                short fristLogin = short.Parse(decryptpassword.Substring(flagindex + 1, 1));
+                short firstLogin = short.Parse(decryptpassword.Substring(flagindex + 1, 1));
                 //登录人
                 var userInfo = new UserInfo
                 {
@@ -217,13 +214,13 @@ namespace Garretor.User
                     LastLogout = user.LastLogout.ToString("yyyy-MM-dd HH:mm:ss"), UserCreateTime = user.CreationTime.Value.ToString("yyyy-MM-dd HH:mm:ss"),
                     UserLogViewer = user.UserLogViewer
                 };
-                string[] splitstr = user.MachineGroup.ToUpper().Split("|", StringSplitOptions.RemoveEmptyEntries);
+                string[] machineGroups = user.MachineGroup.ToUpper().Split("|", StringSplitOptions.RemoveEmptyEntries);
                 //首次直接进入
-                if (fristLogin == 0)
+                if (firstLogin == 0)
                 {
                     if (password == "123456")
                     {
-                        if (splitstr.Length != 0 && !splitstr.Contains(_deviceNo))
+                        if (machineGroups.Length != 0 && !machineGroups.Contains(_deviceNo))
                         {
                             result.LoginResultType = LoginResultType.MachineGroupMismatch;
                             return result;
@@ -250,9 +247,9 @@ namespace Garretor.User
                 }
 
                 //机器分组非空
-                if (splitstr.Length != 0)
+                if (machineGroups.Length != 0)
                 {
-                    if (!splitstr.Contains(_deviceNo))
+                    if (!machineGroups.Contains(_deviceNo))
                     {
                         result.LoginResultType = LoginResultType.MachineGroupMismatch;
                         return result;
@@ -286,8 +283,7 @@ namespace Garretor.User
                     UserOperation = "用户登录【密码】"
                 });
 
-                var passwordstr = decryptpassword.Substring(roleindex + 1, flagindex - roleindex - 1);
-                var passwordbuff = Encoding.UTF8.GetBytes(passwordstr);
+                var passwordbuff = Encoding.UTF8.GetBytes(pwd);
                 OnUserLoginChanged?.Invoke(Convert.ToBase64String(passwordbuff), userInfo);
 
                 return result;
@@ -327,7 +323,7 @@ namespace Garretor.User
                 short role = short.Parse(decryptpassword.Substring(0, roleindex));
                 //#标识
                 int flagindex = decryptpassword.LastIndexOf("#");
-                short fristLogin = short.Parse(decryptpassword.Substring(flagindex + 1, 1));
+                short firstLogin = short.Parse(decryptpassword.Substring(flagindex + 1, 1));
 
                 //登录人
                 var userInfo = new UserInfo
@@ -344,10 +340,10 @@ namespace Garretor.User
                 };
 
                 //机器分组非空
-                string[] splitstr = user.MachineGroup.ToUpper().Split("|", StringSplitOptions.RemoveEmptyEntries);
-                if (splitstr.Length != 0)
+                string[] machineGroups = user.MachineGroup.ToUpper().Split("|", StringSplitOptions.RemoveEmptyEntries);
+                if (machineGroups.Length != 0)
                 {
-                    if (!splitstr.Contains(_deviceNo))
+                    if (!machineGroups.Contains(_deviceNo))
                     {
                         result.LoginResultType = LoginResultType.MachineGroupMismatch;
                         return result;
@@ -526,9 +522,9 @@ namespace Garretor.User
 
                 //#标识
                 int flagindex = decryptpassword.LastIndexOf("#");
-                short fristLogin = short.Parse(decryptpassword.Substring(flagindex + 1, 1));
+                short firstLogin = short.Parse(decryptpassword.Substring(flagindex + 1, 1));
 
-                if (fristLogin > 0)
+                if (firstLogin > 0)
                 {
                     //密码不符 格式：角色#密码#修改标志(0首次创建未进行修改1修改)
                     int roleindex = decryptpassword.IndexOf("#", 0);
@@ -585,11 +581,11 @@ namespace Garretor.User
         {
             var sql = _freeSql.Select<UserEntity>().Where(u => u.Username.Contains(username)).ToSql();
             sql = sql.Insert(sql.Length - 1, " COLLATE NOCASE");
-            var obj = _freeSql
+            var users = _freeSql
                 .Select<UserEntity>()
                 .WithSql(sql)
                 .ToList("Username");
-            return obj.Select(u => u.Username).ToList();
+            return users.Select(u => u.Username).ToList();
         }
 
         /// <summary>
@@ -609,9 +605,9 @@ namespace Garretor.User
                 else
                     return true;
             }
-            catch (Exception es)
+            catch (Exception ex)
             {
-                Debug.WriteLine(es.Message);
+                Debug.WriteLine(ex.Message);
             }
             return false;
         }
@@ -625,8 +621,7 @@ namespace Garretor.User
             {
                 if (_userConfig.UserDataFileConfig.ManagementTerminal)
                 {
-                    var isupload = UserDataManager.DataFileUpload();
-                    return isupload;
+                    return UserDataManager.DataFileUpload();
                 }
             }
             catch (Exception ex)
