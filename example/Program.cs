@@ -1,5 +1,5 @@
 // The README's example: does the operator program's part and no more. It makes a fresh JTUser.db,
-// builds a GlobalUserManager on the SQLite stand-ins of stubs/ and goes through the main jobs.
+// builds a GlobalUserManager on the SQLite stand-ins of stubs/ and goes through the main calls.
 using Garretor.Repositories;
 using Garretor.User;
 using Garretor.User.Entities.User;

@@ -32,7 +32,7 @@ namespace Garretor.User.Managers.FTPManager
             ftpClient.Encoding = System.Text.Encoding.GetEncoding("GBK");
             return ftpClient;
         }
-        public static FtpExecuteResult DownloadFile(FtpClient ftpClient, string remotePath, string localDictory)
+        public static FtpExecuteResult DownloadFile(FtpClient ftpClient, string remotePath, string localDirectory)
         {
 
             FtpExecuteResult fileResult = new FtpExecuteResult(FTPExecuteCode.Failed);
@@ -40,7 +40,7 @@ namespace Garretor.User.Managers.FTPManager
             {
 
                 string[] pathNodes = remotePath.Split('/');
-                string localFilePath = Path.Combine(localDictory, pathNodes.Last());
+                string localFilePath = Path.Combine(localDirectory, pathNodes.Last());
                 FtpStatus ftpResult = ftpClient.DownloadFile(localFilePath, remotePath, FtpLocalExists.Overwrite, 0);
                 if (ftpResult == FtpStatus.Success)
                 {

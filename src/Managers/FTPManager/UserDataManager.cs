@@ -74,7 +74,7 @@ namespace Garretor.User.Managers.FTPManager
                 localDirectory.Delete(true);
                 localDirectory.Create();
                 var ftpResult = FluentFTPHelper.DownloadFile(FluentFTPHelper.ftpClient, remoteFilePath, _userDataFileConfig.LocalCacheDirectory);
-                if (ftpResult.Code == Managers.FTPManager.FTPExecuteCode.Succeed) {
+                if (ftpResult.Code == FTPExecuteCode.Succeed) {
                     var pathNodes = remoteFilePath.Split("/");
                     string localUserDB = Path.Combine(_userDataFileConfig.LocalCacheDirectory, pathNodes.Last());
                     File.Copy(localUserDB, Path.Combine(_userDataFileConfig.LocalDirectory, "JTUser.db"), true);
